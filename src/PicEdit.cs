@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Diagnostics;
-using AGIHelper;
 
 namespace VisualAGI {
 	/// <summary>
@@ -2594,6 +2593,44 @@ namespace VisualAGI {
 				UpdateScrollBar(hScrollBarVisual, vScrollBarVisual);
 			else
 				UpdateScrollBar(hScrollBarPriority, vScrollBarPriority);
+		}
+
+		/// <summary>
+		/// Sets the zoom factor and fits the scroll bars of both drawing tabs to 
+		/// it.
+		/// </summary>
+		/// <param name="zoom">An AGI pixel is drawn 2*zoom wide and zoom tall.</param>
+		private void SetZoomFactor(int zoom) {
+			zoomFactor = zoom;
+			UpdateScrollBar(hScrollBarVisual, vScrollBarVisual);
+			UpdateScrollBar(hScrollBarPriority, vScrollBarPriority);
+		}
+
+		/// <summary>
+		/// Fits a drawing tab's scroll bars to the picture at the current zoom 
+		/// factor and to the size of the tab page. Values are in AGI pixels.
+		/// </summary>
+		/// <param name="hScrollBar">The tab's horizontal scroll bar.</param>
+		/// <param name="vScrollBar">The tab's vertical scroll bar.</param>
+		private void UpdateScrollBar(HScrollBar hScrollBar, VScrollBar vScrollBar) {
+			// The designer's Minimum is the margin before the picture. The range ends the
+			// same margin past it.
+			hScrollBar.Maximum = Picture.Size.Width - hScrollBar.Minimum - 1;
+			vScrollBar.Maximum = Picture.Size.Height - vScrollBar.Minimum - 1;
+			// The page's client area less the other bar, in AGI pixels
+			int visibleWidth = Math.Max(1, (hScrollBar.Parent.ClientSize.Width 
+				- vScrollBar.Width) / (2 * zoomFactor));
+			int visibleHeight = Math.Max(1, (vScrollBar.Parent.ClientSize.Height 
+				- hScrollBar.Height) / zoomFactor);
+			hScrollBar.LargeChange = visibleWidth;
+			vScrollBar.LargeChange = visibleHeight;
+			// A bar whose whole range fits is hidden, and its value goes back to Minimum.
+			hScrollBar.Visible = visibleWidth <= hScrollBar.Maximum - hScrollBar.Minimum;
+			vScrollBar.Visible = visibleHeight <= vScrollBar.Maximum - vScrollBar.Minimum;
+			hScrollBar.Value = Math.Max(hScrollBar.Minimum, 
+				Math.Min(hScrollBar.Value, hScrollBar.Maximum + 1 - visibleWidth));
+			vScrollBar.Value = Math.Max(vScrollBar.Minimum, 
+				Math.Min(vScrollBar.Value, vScrollBar.Maximum + 1 - visibleHeight));
 		}
 
 		private void hScrollBarVisual_ValueChanged(object sender, 
