@@ -2230,6 +2230,9 @@ namespace VisualAGI {
 					currentCommand.GetType().Name == "VisualColor" ) {
 					((Picture.Command.VisualColor)currentCommand).Color 
 						= new AGI.Drawing.Color(selectedColor.Index-1);
+					agiPicture.IsModified = true;
+					UpdateScreens(false);
+					tabControlDraw.SelectedTab.Invalidate();
 					return;
 				} else {
 					currentCommand = new Picture.Command.VisualColor(
@@ -2268,6 +2271,9 @@ namespace VisualAGI {
 					currentCommand.GetType().Name == "PriorityColor" ) {
 					((Picture.Command.PriorityColor)currentCommand).Color 
 						= new AGI.Drawing.Color(selectedColor.Index-1);
+					agiPicture.IsModified = true;
+					UpdateScreens(false);
+					tabControlDraw.SelectedTab.Invalidate();
 					return;
 				} else {
 					currentCommand = new Picture.Command.PriorityColor(
@@ -2310,6 +2316,8 @@ namespace VisualAGI {
 					agiPicture.RemoveCommand(command);
 					foreach ( Picture.Command optCommand in optimizedCommands ) 
 						agiPicture.AddCommand(optCommand, i++);
+					// Step back onto the last replacement, so the loop goes on with the next command.
+					i--;
 				}
 			}
 			int newSize = agiPicture.Encode().Length;
