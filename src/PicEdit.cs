@@ -2183,6 +2183,8 @@ namespace VisualAGI {
 				byte[] encodedData = agiPicture.Encode();
 				if ( encodedData != null ) currentOpenFile.Write(encodedData, 0, 
 					encodedData.Length);
+				// The stream stays open for later saves, so its buffer is written out now.
+				currentOpenFile.Flush();
 			} catch ( Exception exception ) {
 				MessageBox.Show(string.Format("Could not write {0} because:\n\n{1}", 
 					saveFileDialog.FileName, exception.Message));

@@ -336,10 +336,14 @@ namespace VisualAGI.Tests {
 			Click("menuItemEditDelete_Click");
 			Click("menuItemFileSave_Click");
 			Assert.IsFalse(Picture.IsModified);
-			byte[] saved = Picture.Encode();
-			Open(new byte[] { 0xFF });
-			Assert.AreEqual(saved, File.ReadAllBytes(file));
-			Assert.AreEqual(8, new Picture(File.ReadAllBytes(file)).CommandStack.Count);
+			// The editor keeps the file open; what it saved is there already
+			byte[] saved = new byte[64];
+			using ( FileStream stream = new FileStream(file, FileMode.Open, 
+				FileAccess.Read, FileShare.ReadWrite) ) {
+				Array.Resize(ref saved, stream.Read(saved, 0, saved.Length));
+			}
+			Assert.AreEqual(Picture.Encode(), saved);
+			Assert.AreEqual(8, new Picture(saved).CommandStack.Count);
 		}
 	}
 }
