@@ -148,18 +148,29 @@ namespace AGI.Resource {
 			}
 
 			/// <summary>
-			/// Writes the command's code and arguments.
+			/// Code byte that starts this kind of command.
 			/// </summary>
-			internal abstract void Encode(Stream stream);
+			protected abstract byte Code {
+				get;
+			}
 
 			/// <summary>
-			/// Reads the command's arguments.
+			/// Writes the command's code and arguments; by default it has none.
+			/// </summary>
+			internal virtual void Encode(Stream stream) {
+				stream.WriteByte(Code);
+			}
+
+			/// <summary>
+			/// Reads the command's arguments; by default it has none.
 			/// </summary>
 			/// <param name="data">Resource data.</param>
 			/// <param name="start">Position of the first argument.</param>
 			/// <param name="end">Position after the last argument.</param>
 			/// <returns>Were the arguments complete?</returns>
-			protected abstract bool Decode(byte[] data, int start, int end);
+			protected virtual bool Decode(byte[] data, int start, int end) {
+				return start == end;
+			}
 
 			/// <summary>
 			/// Decodes the command whose code is at start and whose arguments end 
@@ -191,38 +202,56 @@ namespace AGI.Resource {
 			}
 
 			/// <summary>
-			/// Sets the visual colour and turns visual drawing on.
+			/// A command whose one argument is a colour index.
 			/// </summary>
-			public class VisualColor : Command {
+			public abstract class ColorCommand : Command {
 				private AGI.Drawing.Color color;
 
 				/// <summary>
 				/// Class constructor
 				/// </summary>
-				/// <param name="colorIndex">Index of the visual colour.</param>
-				public VisualColor(int colorIndex) {
+				/// <param name="colorIndex">Index of the colour.</param>
+				protected ColorCommand(int colorIndex) {
 					color = new AGI.Drawing.Color(colorIndex);
 				}
 
 				/// <summary>
-				/// The visual colour.
+				/// The colour the command sets.
 				/// </summary>
 				public AGI.Drawing.Color Color {
 					get { return color; }
 					set { color = value; }
 				}
 
-				public override void Draw(AGIPicture screen) {
-					screen.VisualColor = color.ColorIndex;
-				}
-
 				internal override void Encode(Stream stream) {
-					stream.WriteByte(0xF0);
+					base.Encode(stream);
 					stream.WriteByte((byte)color.ColorIndex);
 				}
 
 				protected override bool Decode(byte[] data, int start, int end) {
-					return DecodeColor(data, start, end, out color);
+					if ( end - start != 1 || data[start] > 15 ) return false;
+					color = new AGI.Drawing.Color(data[start]);
+					return true;
+				}
+			}
+
+			/// <summary>
+			/// Sets the visual colour and turns visual drawing on.
+			/// </summary>
+			public class VisualColor : ColorCommand {
+				/// <summary>
+				/// Class constructor
+				/// </summary>
+				/// <param name="colorIndex">Index of the visual colour.</param>
+				public VisualColor(int colorIndex) : base(colorIndex) {
+				}
+
+				protected override byte Code {
+					get { return 0xF0; }
+				}
+
+				public override void Draw(AGIPicture screen) {
+					screen.VisualColor = Color.ColorIndex;
 				}
 			}
 
@@ -230,52 +259,32 @@ namespace AGI.Resource {
 			/// Turns visual drawing off.
 			/// </summary>
 			public class DisableVisual : Command {
+				protected override byte Code {
+					get { return 0xF1; }
+				}
+
 				public override void Draw(AGIPicture screen) {
 					screen.VisualColor = -1;
-				}
-
-				internal override void Encode(Stream stream) {
-					stream.WriteByte(0xF1);
-				}
-
-				protected override bool Decode(byte[] data, int start, int end) {
-					return start == end;
 				}
 			}
 
 			/// <summary>
 			/// Sets the priority colour and turns priority drawing on.
 			/// </summary>
-			public class PriorityColor : Command {
-				private AGI.Drawing.Color color;
-
+			public class PriorityColor : ColorCommand {
 				/// <summary>
 				/// Class constructor
 				/// </summary>
 				/// <param name="colorIndex">Index of the priority colour.</param>
-				public PriorityColor(int colorIndex) {
-					color = new AGI.Drawing.Color(colorIndex);
+				public PriorityColor(int colorIndex) : base(colorIndex) {
 				}
 
-				/// <summary>
-				/// The priority colour.
-				/// </summary>
-				public AGI.Drawing.Color Color {
-					get { return color; }
-					set { color = value; }
+				protected override byte Code {
+					get { return 0xF2; }
 				}
 
 				public override void Draw(AGIPicture screen) {
-					screen.PriorityColor = color.ColorIndex;
-				}
-
-				internal override void Encode(Stream stream) {
-					stream.WriteByte(0xF2);
-					stream.WriteByte((byte)color.ColorIndex);
-				}
-
-				protected override bool Decode(byte[] data, int start, int end) {
-					return DecodeColor(data, start, end, out color);
+					screen.PriorityColor = Color.ColorIndex;
 				}
 			}
 
@@ -283,28 +292,13 @@ namespace AGI.Resource {
 			/// Turns priority drawing off.
 			/// </summary>
 			public class DisablePriority : Command {
+				protected override byte Code {
+					get { return 0xF3; }
+				}
+
 				public override void Draw(AGIPicture screen) {
 					screen.PriorityColor = -1;
 				}
-
-				internal override void Encode(Stream stream) {
-					stream.WriteByte(0xF3);
-				}
-
-				protected override bool Decode(byte[] data, int start, int end) {
-					return start == end;
-				}
-			}
-
-			/// <summary>
-			/// Reads the one argument of a colour command: a colour index.
-			/// </summary>
-			private static bool DecodeColor(byte[] data, int start, int end, 
-				out AGI.Drawing.Color color) {
-				color = null;
-				if ( end - start != 1 || data[start] > 15 ) return false;
-				color = new AGI.Drawing.Color(data[start]);
-				return true;
 			}
 
 			/// <summary>
@@ -322,12 +316,16 @@ namespace AGI.Resource {
 				internal Fill() {
 				}
 
+				protected override byte Code {
+					get { return 0xF8; }
+				}
+
 				public override void Draw(AGIPicture screen) {
 					foreach ( Point point in pointList ) screen.Fill(point);
 				}
 
 				internal override void Encode(Stream stream) {
-					stream.WriteByte(0xF8);
+					base.Encode(stream);
 					foreach ( Point point in pointList ) WritePoint(stream, point);
 				}
 
@@ -355,10 +353,7 @@ namespace AGI.Resource {
 				internal AbsoluteLine() {
 				}
 
-				/// <summary>
-				/// Code byte of this kind of line.
-				/// </summary>
-				protected virtual byte Code {
+				protected override byte Code {
 					get { return 0xF6; }
 				}
 
@@ -431,7 +426,7 @@ namespace AGI.Resource {
 						line.Encode(stream);
 						return;
 					}
-					stream.WriteByte(Code);
+					base.Encode(stream);
 					for ( int i = 0 ; i < pointList.Count ; i++ ) {
 						if ( i == 0 ) WritePoint(stream, (Point)pointList[0]);
 						else WriteStep(stream, (Point)pointList[i - 1], 
