@@ -15,7 +15,7 @@ namespace AGI.Drawing {
 		/// The picture's pixel area. Right and Bottom are the last column and 
 		/// the last row.
 		/// </summary>
-		public static Rectangle ClientRect = new Rectangle(0, 0, 
+		public static readonly Rectangle ClientRect = new Rectangle(0, 0, 
 			Picture.Size.Width - 1, Picture.Size.Height - 1);
 
 		// Colour indexes of the screens' pixels, row by row
