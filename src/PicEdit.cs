@@ -2052,9 +2052,10 @@ namespace VisualAGI {
 					FileAccess.ReadWrite, FileShare.Read);
 				agiData = new byte[newAGIStream.Length];
 				newAGIStream.Read(agiData, 0, agiData.Length);
-			} catch ( System.IO.IOException ioException ) {
+			} catch ( Exception exception ) {
+				// A read-only or access-denied file throws an access exception, not an IOException.
 				MessageBox.Show(string.Format("Could not read {0} because:\n\n{1}", 
-					fileName, ioException.Message));
+					fileName, exception.Message));
 				return;
 			}
 
@@ -2120,51 +2121,61 @@ namespace VisualAGI {
 				
 				// Filter index 1 writes the resource. The others export the bitmap of whichever
 				// tab is selected: visual or priority.
-				switch ( saveFileDialog.FilterIndex ) {
-					case 1: // Save as AGI Picture resource
-						// Choosing a new resource file replaces the stream that later plain Saves
-						// write to.
-						if ( currentOpenFile != null ) currentOpenFile.Close();
-						currentOpenFile = new FileStream(saveFileDialog.FileName, 
-							FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
-						SaveAGIPicture();
-						break;
-					case 2: // Save as BMP Image
-						if ( tabControlDraw.SelectedTab == tabPageVisualDraw ) {
-							agiPicture.Screen.VisualBitmap.Save(
-								saveFileDialog.FileName, ImageFormat.Bmp);
-						} else {
-							agiPicture.Screen.PriorityBitmap.Save(
-								saveFileDialog.FileName, ImageFormat.Bmp);
-						}
-						break;
-					case 3: // Save as GIF Image
-						if ( tabControlDraw.SelectedTab == tabPageVisualDraw ) {
-							agiPicture.Screen.VisualBitmap.Save(
-								saveFileDialog.FileName, ImageFormat.Gif);
-						} else {
-							agiPicture.Screen.PriorityBitmap.Save(
-								saveFileDialog.FileName, ImageFormat.Gif);
-						}
-						break;
-					case 4: // Save as PNG Image
-						if ( tabControlDraw.SelectedTab == tabPageVisualDraw ) {
-							agiPicture.Screen.VisualBitmap.Save(
-								saveFileDialog.FileName, ImageFormat.Png);
-						} else {
-							agiPicture.Screen.PriorityBitmap.Save(
-								saveFileDialog.FileName, ImageFormat.Png);
-						}
-						break;
-					case 5: // Save as TIFF Image
-						if ( tabControlDraw.SelectedTab == tabPageVisualDraw ) {
-							agiPicture.Screen.VisualBitmap.Save(
-								saveFileDialog.FileName, ImageFormat.Tiff);
-						} else {
-							agiPicture.Screen.PriorityBitmap.Save(
-								saveFileDialog.FileName, ImageFormat.Tiff);
-						}
-						break;
+				try {
+					switch ( saveFileDialog.FilterIndex ) {
+						case 1: // Save as AGI Picture resource
+							// Choosing a new resource file replaces the stream that later plain Saves
+							// write to. The old one is dropped first, so a file that fails to open
+							// leaves no closed stream behind.
+							if ( currentOpenFile != null ) currentOpenFile.Close();
+							currentOpenFile = null;
+							currentOpenFile = new FileStream(saveFileDialog.FileName, 
+								FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
+							SaveAGIPicture();
+							break;
+						case 2: // Save as BMP Image
+							if ( tabControlDraw.SelectedTab == tabPageVisualDraw ) {
+								agiPicture.Screen.VisualBitmap.Save(
+									saveFileDialog.FileName, ImageFormat.Bmp);
+							} else {
+								agiPicture.Screen.PriorityBitmap.Save(
+									saveFileDialog.FileName, ImageFormat.Bmp);
+							}
+							break;
+						case 3: // Save as GIF Image
+							if ( tabControlDraw.SelectedTab == tabPageVisualDraw ) {
+								agiPicture.Screen.VisualBitmap.Save(
+									saveFileDialog.FileName, ImageFormat.Gif);
+							} else {
+								agiPicture.Screen.PriorityBitmap.Save(
+									saveFileDialog.FileName, ImageFormat.Gif);
+							}
+							break;
+						case 4: // Save as PNG Image
+							if ( tabControlDraw.SelectedTab == tabPageVisualDraw ) {
+								agiPicture.Screen.VisualBitmap.Save(
+									saveFileDialog.FileName, ImageFormat.Png);
+							} else {
+								agiPicture.Screen.PriorityBitmap.Save(
+									saveFileDialog.FileName, ImageFormat.Png);
+							}
+							break;
+						case 5: // Save as TIFF Image
+							if ( tabControlDraw.SelectedTab == tabPageVisualDraw ) {
+								agiPicture.Screen.VisualBitmap.Save(
+									saveFileDialog.FileName, ImageFormat.Tiff);
+							} else {
+								agiPicture.Screen.PriorityBitmap.Save(
+									saveFileDialog.FileName, ImageFormat.Tiff);
+							}
+							break;
+					}
+				} catch ( Exception exception ) {
+					// A file that cannot be written, such as a read-only one, is reported and the
+					// picture stays unsaved.
+					MessageBox.Show(string.Format("Could not write {0} because:\n\n{1}", 
+						saveFileDialog.FileName, exception.Message));
+					return;
 				}
 			} else {
 				// Writeover currently open file

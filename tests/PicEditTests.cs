@@ -105,10 +105,12 @@ namespace VisualAGI.Tests {
 		}
 
 		/// <summary>
-		/// Runs an action, closing each dialog it opens once it shows.
+		/// Runs an action, closing each dialog it opens once it shows, or 
+		/// clicking its button that reads answer where it has one.
 		/// </summary>
 		/// <returns>The dialogs closed.</returns>
-		private static ArrayList CloseDialogs(MethodInvoker action) {
+		private static ArrayList CloseDialogs(MethodInvoker action, 
+			string answer = null) {
 			ArrayList closed = new ArrayList();
 			Timer timer = new Timer();
 			timer.Interval = 200;
@@ -116,7 +118,11 @@ namespace VisualAGI.Tests {
 				foreach ( Form form in new ArrayList(Application.OpenForms) ) {
 					if ( form is PicEdit || !form.Visible ) continue;
 					closed.Add(form);
-					form.Close();
+					foreach ( Control control in form.Controls ) {
+						if ( control is Button && control.Text == answer ) 
+							((Button)control).PerformClick();
+					}
+					if ( form.Visible ) form.Close();
 				}
 			};
 			timer.Start();
@@ -208,6 +214,11 @@ namespace VisualAGI.Tests {
 			Picture opened = Picture;
 			ArrayList closed = CloseDialogs(delegate { 
 				Open(new byte[] { 0x01, 0x02 }); });
+			Assert.AreEqual(1, closed.Count);
+			Assert.AreSame(opened, Picture);
+			// A file it may not write is reported too. A folder is refused with 
+			// the access error of a read-only file, even when the tests run as root.
+			closed = CloseDialogs(delegate { Call("OpenAGIPicture", folder); });
 			Assert.AreEqual(1, closed.Count);
 			Assert.AreSame(opened, Picture);
 		}
@@ -344,6 +355,21 @@ namespace VisualAGI.Tests {
 			}
 			Assert.AreEqual(Picture.Encode(), saved);
 			Assert.AreEqual(8, new Picture(saved).CommandStack.Count);
+
+			// Save as into a folder that is not there is reported, and leaves the 
+			// picture unsaved with no file, so Save asks for a name again
+			Click("menuItemEditDelete_Click");
+			// The dialog starts in the test's folder, not one it recalls from an earlier run
+			SaveFileDialog dialog = (SaveFileDialog)Field("saveFileDialog");
+			dialog.InitialDirectory = folder;
+			dialog.FileName = Path.Combine(folder, "gone/box.pic");
+			ArrayList closed = CloseDialogs(delegate { 
+				Click("menuItemFileSaveAs_Click"); }, "Save");
+			Assert.AreEqual(2, closed.Count);
+			closed = CloseDialogs(delegate { 
+				Click("menuItemFileSave_Click"); }, "Save");
+			Assert.AreEqual(2, closed.Count);
+			Assert.IsTrue(Picture.IsModified);
 		}
 	}
 }
