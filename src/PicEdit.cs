@@ -2372,6 +2372,8 @@ namespace VisualAGI {
 		}
 
 		private void menuItemEditAddPoint_Click(object sender, System.EventArgs e) {
+			// The menu's state is set only as it opens, so the shortcut can come with no point.
+			if ( selectedControlPoints.Count == 0 ) return;
 			int addPointIndex 
 				= (int)this.selectedControlPoints[selectedControlPoints.Count-1];
 			Point originalPoint 
@@ -2386,6 +2388,8 @@ namespace VisualAGI {
 
 		private void menuItemEditDeletePoint_Click(object sender, 
 			System.EventArgs e) {
+			// The menu's state is set only as it opens, so the shortcut can come with no command.
+			if ( currentCommand == null ) return;
 			// Deleting fewer points than the command has removes just those points. Selecting all
 			// of them removes the whole command.
 			if ( selectedControlPoints.Count < currentCommand.PointList.Count ) {
@@ -2437,6 +2441,8 @@ namespace VisualAGI {
 		}
 
 		private void menuItemEditDelete_Click(object sender, System.EventArgs e) {
+			// As for Delete point(s), the shortcut can come with no command.
+			if ( currentCommand == null ) return;
 			agiPicture.RemoveCommand(currentCommand);
 			currentCommand = null;
 			selectedControlPoints.Clear();
@@ -2457,6 +2463,11 @@ namespace VisualAGI {
 		private void menuItemEditPaste_Click(object sender, System.EventArgs e) {
 			int commandToMovePos 
 				= agiPicture.CommandStack.IndexOf(commandToMove);
+			// A mark whose command has left the stack, by Delete, Optimize or Open, is dropped.
+			if ( commandToMovePos < 0 ) {
+				commandToMove = null;
+				return;
+			}
 			int insertPos = trackBarCommand.Value;
 			// Insert before removing. For example, moving from 5 to 2: after the insert the
 			// original shifts to 6, and that copy is removed.

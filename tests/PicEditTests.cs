@@ -277,6 +277,9 @@ namespace VisualAGI.Tests {
 
 		[Test]
 		public void AddPointAndDeletePoints() {
+			// With no point or command, as at start, the Ins and Del shortcuts do nothing
+			Click("menuItemEditAddPoint_Click");
+			Click("menuItemEditDeletePoint_Click");
 			Open(new byte[] { 0xF6, 0x0A, 0x0A, 0x1E, 0x0A, 0xFF });
 			Paint();
 			Mouse("Down", MouseButtons.Left, 30, 10);
@@ -306,10 +309,20 @@ namespace VisualAGI.Tests {
 			Assert.AreEqual(9, Picture.CommandStack.Count);
 			// The line drawn before the colour is now drawn with none
 			Assert.AreEqual(15, VisualColorAt(20, 10));
+
+			// A command cut and then deleted is no longer pasted
+			Click("menuItemEditCut_Click");
+			Click("menuItemEditDelete_Click");
+			Click("menuItemEditPaste_Click");
+			Assert.AreEqual(8, Picture.CommandStack.Count);
+			Assert.IsFalse(Picture.CommandStack.Contains(null));
 		}
 
 		[Test]
 		public void DeleteRemovesTheCurrentCommand() {
+			// With no current command, the shortcut leaves the picture unmodified
+			Click("menuItemEditDelete_Click");
+			Assert.IsFalse(Picture.IsModified);
 			Open(PictureTests.AllKinds);
 			TrackBar.Value = 3;
 			Click("menuItemEditDelete_Click");
