@@ -209,9 +209,10 @@ namespace VisualAGI {
 					MessageBoxButtons.YesNoCancel, 
 					MessageBoxIcon.Warning);
 					// Cancel leaves the current picture and file untouched. Yes saves before the
-					// editor is reset.
+					// editor is reset, and a save that is cancelled or fails leaves them too.
 					if ( result == DialogResult.Cancel ) return;
 					else if ( result == DialogResult.Yes ) SaveFile(false);
+					if ( result == DialogResult.Yes && agiPicture.IsModified ) return;
 			}
 
 			agiPicture = new Picture();
@@ -2095,6 +2096,11 @@ namespace VisualAGI {
 					return;
 				}
 				else if ( result == DialogResult.Yes ) SaveFile(false);
+				// A save that is cancelled or fails keeps the current picture, as Cancel does.
+				if ( result == DialogResult.Yes && agiPicture.IsModified ) {
+					newAGIStream.Close();
+					return;
+				}
 			}
 
 			// If everything went fine, update
@@ -2499,6 +2505,8 @@ namespace VisualAGI {
 					return;
 				} else if ( result == DialogResult.Yes ) {
 					SaveFile(false);
+					// A save that is cancelled or fails keeps the window open as well.
+					e.Cancel = agiPicture.IsModified;
 				}
 			}
 		}

@@ -22,6 +22,8 @@ namespace VisualAGI.Tests {
 			editor = new PicEdit();
 			folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(folder);
+			// The save dialog starts here, not in a folder it recalls from an earlier run
+			((SaveFileDialog)Field("saveFileDialog")).InitialDirectory = folder;
 		}
 
 		[TearDown]
@@ -354,6 +356,24 @@ namespace VisualAGI.Tests {
 		}
 
 		[Test]
+		public void CancellingTheSaveAfterYesKeepsTheChanges() {
+			Picture changed = Picture;
+			changed.IsModified = true;
+			System.ComponentModel.CancelEventArgs closing 
+				= new System.ComponentModel.CancelEventArgs();
+			// Each asks to save, and the save dialog is cancelled
+			ArrayList closed = CloseDialogs(delegate { 
+				Call("PicEdit_Closing", null, closing); }, "Yes");
+			Assert.AreEqual(2, closed.Count);
+			Assert.IsTrue(closing.Cancel);
+			CloseDialogs(delegate { Click("menuItemFileNew_Click"); }, "Yes");
+			Assert.AreSame(changed, Picture);
+			CloseDialogs(delegate { Open(PictureTests.AllKinds); }, "Yes");
+			Assert.AreSame(changed, Picture);
+			Assert.IsTrue(Picture.IsModified);
+		}
+
+		[Test]
 		public void SaveWritesOverTheOpenFile() {
 			string file = Open(PictureTests.AllKinds);
 			TrackBar.Value = 3;
@@ -372,10 +392,8 @@ namespace VisualAGI.Tests {
 			// Save as into a folder that is not there is reported, and leaves the 
 			// picture unsaved with no file, so Save asks for a name again
 			Click("menuItemEditDelete_Click");
-			// The dialog starts in the test's folder, not one it recalls from an earlier run
-			SaveFileDialog dialog = (SaveFileDialog)Field("saveFileDialog");
-			dialog.InitialDirectory = folder;
-			dialog.FileName = Path.Combine(folder, "gone/box.pic");
+			((SaveFileDialog)Field("saveFileDialog")).FileName 
+				= Path.Combine(folder, "gone/box.pic");
 			ArrayList closed = CloseDialogs(delegate { 
 				Click("menuItemFileSaveAs_Click"); }, "Save");
 			Assert.AreEqual(2, closed.Count);
