@@ -2016,9 +2016,11 @@ namespace VisualAGI {
 						Image background 
 							= Image.FromFile(openFileDialog.FileName);
 						// The tracing image is resized to the picture size so it lines up pixel
-						// for pixel under the unscaled draw.
+						// for pixel under the unscaled draw. The copy is kept, and the source
+						// released with its file.
 						imageBackground = new Bitmap(background, 
 							Picture.Size);
+						background.Dispose();
 					} catch ( Exception exception ) {
 						MessageBox.Show(string.Format("Could not read {0} because: {1}", 
 							openFileDialog.FileName, exception.Message));
@@ -2193,11 +2195,11 @@ namespace VisualAGI {
 		/// Encodes and saves current AGI Picture resource to an open file.
 		/// </summary>
 		private void SaveAGIPicture() {
-			// Truncate first so a shorter encoding leaves no stale bytes from the previous
-			// contents.
-			currentOpenFile.SetLength(0);
 			try {
 				byte[] encodedData = agiPicture.Encode();
+				// Truncate once the encoding is done, so a shorter encoding leaves no stale bytes
+				// from the previous contents and a failed one leaves the file as it was.
+				currentOpenFile.SetLength(0);
 				if ( encodedData != null ) currentOpenFile.Write(encodedData, 0, 
 					encodedData.Length);
 				// The stream stays open for later saves, so its buffer is written out now.
