@@ -61,12 +61,12 @@ namespace VisualAGI {
 		private System.Windows.Forms.MenuItem menuItemColorWhite;
 		private System.Windows.Forms.ContextMenu contextMenuVColorDrop;
 		private System.Windows.Forms.ContextMenu contextMenuPColorDrop;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem menuItemPriOff;
 		private System.Windows.Forms.StatusBarPanel statusBarPanelMouse;
 		private System.Windows.Forms.MenuItem menuItemFileNew;
-		private System.Windows.Forms.MenuItem menuItem20;
+		private System.Windows.Forms.MenuItem menuItemFileSep2;
 		private System.Windows.Forms.MenuItem menuItemFileSave;
-		private System.Windows.Forms.MenuItem menuItem21;
+		private System.Windows.Forms.MenuItem menuItemFileSep1;
 		private System.Windows.Forms.MenuItem menuItemFileSaveAs;
 		private System.Windows.Forms.SaveFileDialog saveFileDialog;
 		private System.Windows.Forms.ToolBarButton toolBarButtonNew;
@@ -100,7 +100,7 @@ namespace VisualAGI {
 		private System.Windows.Forms.MenuItem menuItemPri6;
 		private System.Windows.Forms.MenuItem menuItemTools;
 		private System.Windows.Forms.MenuItem menuItemToolsSnap;
-		private System.Windows.Forms.MenuItem menuItem2;
+		private System.Windows.Forms.MenuItem menuItemToolsSep1;
 		private System.Windows.Forms.MenuItem menuItemToolsBackground;
 		private Point[] selectMousePoints = new Point[2];
 		private System.Windows.Forms.ToolBarButton toolBarButtonPointer;
@@ -108,24 +108,24 @@ namespace VisualAGI {
 		private System.Windows.Forms.MenuItem menuItemEdit;
 		private System.Windows.Forms.MenuItem menuItemEditAddPoint;
 		private System.Windows.Forms.MenuItem menuItemEditDeletePoint;
-		private System.Windows.Forms.MenuItem menuItem3;
+		private System.Windows.Forms.MenuItem menuItemEditCommandSep;
 		private System.Windows.Forms.MenuItem menuItemEditOptimize;
 		private System.Windows.Forms.MenuItem menuItemEditDelete;
-		private System.Windows.Forms.MenuItem menuItem4;
+		private System.Windows.Forms.MenuItem menuItemEditSep;
 		private System.Windows.Forms.MenuItem menuItemEditCut;
 		private System.Windows.Forms.MenuItem menuItemEditPaste;
-		private System.Windows.Forms.MenuItem menuItem7;
+		private System.Windows.Forms.MenuItem menuItemEditCommand;
 		private System.Windows.Forms.ToolBarButton toolBarButtonSep2;
 		private System.Windows.Forms.HScrollBar hScrollBarVisual;
 		private System.Windows.Forms.VScrollBar vScrollBarVisual;
 		private System.Windows.Forms.HScrollBar hScrollBarPriority;
 		private System.Windows.Forms.VScrollBar vScrollBarPriority;
-		private System.Windows.Forms.MenuItem menuItem5;
+		private System.Windows.Forms.MenuItem menuItemToolsZoom;
 		private System.Windows.Forms.MenuItem menuItemToolsZoom1x;
 		private System.Windows.Forms.MenuItem menuItemToolsZoom2x;
 		private System.Windows.Forms.MenuItem menuItemToolsZoom3x;
 		private System.Windows.Forms.MenuItem menuItemToolsZoom4x;
-		private System.Windows.Forms.MenuItem menuItem9;
+		private System.Windows.Forms.MenuItem menuItemToolsSep2;
 		private System.Windows.Forms.ContextMenu contextMenuEdit;
 		private Point lastMousePoint;
 		private Image imageBackground;
@@ -256,28 +256,28 @@ namespace VisualAGI {
 			this.menuItemFile = new System.Windows.Forms.MenuItem();
 			this.menuItemFileNew = new System.Windows.Forms.MenuItem();
 			this.menuItemFileOpen = new System.Windows.Forms.MenuItem();
-			this.menuItem21 = new System.Windows.Forms.MenuItem();
+			this.menuItemFileSep1 = new System.Windows.Forms.MenuItem();
 			this.menuItemFileSave = new System.Windows.Forms.MenuItem();
 			this.menuItemFileSaveAs = new System.Windows.Forms.MenuItem();
-			this.menuItem20 = new System.Windows.Forms.MenuItem();
+			this.menuItemFileSep2 = new System.Windows.Forms.MenuItem();
 			this.menuItemFileQuit = new System.Windows.Forms.MenuItem();
 			this.menuItemEdit = new System.Windows.Forms.MenuItem();
 			this.menuItemEditAddPoint = new System.Windows.Forms.MenuItem();
 			this.menuItemEditDeletePoint = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
-			this.menuItem7 = new System.Windows.Forms.MenuItem();
+			this.menuItemEditSep = new System.Windows.Forms.MenuItem();
+			this.menuItemEditCommand = new System.Windows.Forms.MenuItem();
 			this.menuItemEditCut = new System.Windows.Forms.MenuItem();
 			this.menuItemEditPaste = new System.Windows.Forms.MenuItem();
 			this.menuItemEditDelete = new System.Windows.Forms.MenuItem();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
+			this.menuItemEditCommandSep = new System.Windows.Forms.MenuItem();
 			this.menuItemEditOptimize = new System.Windows.Forms.MenuItem();
 			this.menuItemTools = new System.Windows.Forms.MenuItem();
 			this.menuItemToolsOptimize = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.menuItemToolsSep1 = new System.Windows.Forms.MenuItem();
 			this.menuItemToolsSnap = new System.Windows.Forms.MenuItem();
 			this.menuItemToolsBackground = new System.Windows.Forms.MenuItem();
-			this.menuItem9 = new System.Windows.Forms.MenuItem();
-			this.menuItem5 = new System.Windows.Forms.MenuItem();
+			this.menuItemToolsSep2 = new System.Windows.Forms.MenuItem();
+			this.menuItemToolsZoom = new System.Windows.Forms.MenuItem();
 			this.menuItemToolsZoom1x = new System.Windows.Forms.MenuItem();
 			this.menuItemToolsZoom2x = new System.Windows.Forms.MenuItem();
 			this.menuItemToolsZoom3x = new System.Windows.Forms.MenuItem();
@@ -331,7 +331,7 @@ namespace VisualAGI {
 			this.menuItemColorWhite = new System.Windows.Forms.MenuItem();
 			this.toolBarButtonPriorityDraw = new System.Windows.Forms.ToolBarButton();
 			this.contextMenuPColorDrop = new System.Windows.Forms.ContextMenu();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
+			this.menuItemPriOff = new System.Windows.Forms.MenuItem();
 			this.menuItemBarrierUncond = new System.Windows.Forms.MenuItem();
 			this.menuItemBarrierCond = new System.Windows.Forms.MenuItem();
 			this.menuItemBarrierAlarm = new System.Windows.Forms.MenuItem();
@@ -377,10 +377,10 @@ namespace VisualAGI {
 			this.menuItemFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						 this.menuItemFileNew,
 																						 this.menuItemFileOpen,
-																						 this.menuItem21,
+																						 this.menuItemFileSep1,
 																						 this.menuItemFileSave,
 																						 this.menuItemFileSaveAs,
-																						 this.menuItem20,
+																						 this.menuItemFileSep2,
 																						 this.menuItemFileQuit});
 			this.menuItemFile.Text = "File";
 			// 
@@ -398,10 +398,10 @@ namespace VisualAGI {
 			this.menuItemFileOpen.Text = "Open...";
 			this.menuItemFileOpen.Click += new System.EventHandler(this.menuItemFileOpen_Click);
 			// 
-			// menuItem21
+			// menuItemFileSep1
 			// 
-			this.menuItem21.Index = 2;
-			this.menuItem21.Text = "-";
+			this.menuItemFileSep1.Index = 2;
+			this.menuItemFileSep1.Text = "-";
 			// 
 			// menuItemFileSave
 			// 
@@ -416,10 +416,10 @@ namespace VisualAGI {
 			this.menuItemFileSaveAs.Text = "Save as...";
 			this.menuItemFileSaveAs.Click += new System.EventHandler(this.menuItemFileSaveAs_Click);
 			// 
-			// menuItem20
+			// menuItemFileSep2
 			// 
-			this.menuItem20.Index = 5;
-			this.menuItem20.Text = "-";
+			this.menuItemFileSep2.Index = 5;
+			this.menuItemFileSep2.Text = "-";
 			// 
 			// menuItemFileQuit
 			// 
@@ -433,8 +433,8 @@ namespace VisualAGI {
 			this.menuItemEdit.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						  this.menuItemEditAddPoint,
 																						  this.menuItemEditDeletePoint,
-																						  this.menuItem4,
-																						  this.menuItem7});
+																						  this.menuItemEditSep,
+																						  this.menuItemEditCommand});
 			this.menuItemEdit.Text = "Edit";
 			this.menuItemEdit.Popup += new System.EventHandler(this.menuItemEdit_Popup);
 			// 
@@ -452,21 +452,21 @@ namespace VisualAGI {
 			this.menuItemEditDeletePoint.Text = "Delete point(s)";
 			this.menuItemEditDeletePoint.Click += new System.EventHandler(this.menuItemEditDeletePoint_Click);
 			// 
-			// menuItem4
+			// menuItemEditSep
 			// 
-			this.menuItem4.Index = 2;
-			this.menuItem4.Text = "-";
+			this.menuItemEditSep.Index = 2;
+			this.menuItemEditSep.Text = "-";
 			// 
-			// menuItem7
+			// menuItemEditCommand
 			// 
-			this.menuItem7.Index = 3;
-			this.menuItem7.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+			this.menuItemEditCommand.Index = 3;
+			this.menuItemEditCommand.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					  this.menuItemEditCut,
 																					  this.menuItemEditPaste,
 																					  this.menuItemEditDelete,
-																					  this.menuItem3,
+																					  this.menuItemEditCommandSep,
 																					  this.menuItemEditOptimize});
-			this.menuItem7.Text = "Command";
+			this.menuItemEditCommand.Text = "Command";
 			// 
 			// menuItemEditCut
 			// 
@@ -489,10 +489,10 @@ namespace VisualAGI {
 			this.menuItemEditDelete.Text = "Delete";
 			this.menuItemEditDelete.Click += new System.EventHandler(this.menuItemEditDelete_Click);
 			// 
-			// menuItem3
+			// menuItemEditCommandSep
 			// 
-			this.menuItem3.Index = 3;
-			this.menuItem3.Text = "-";
+			this.menuItemEditCommandSep.Index = 3;
+			this.menuItemEditCommandSep.Text = "-";
 			// 
 			// menuItemEditOptimize
 			// 
@@ -505,11 +505,11 @@ namespace VisualAGI {
 			this.menuItemTools.Index = 2;
 			this.menuItemTools.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						  this.menuItemToolsOptimize,
-																						  this.menuItem2,
+																						  this.menuItemToolsSep1,
 																						  this.menuItemToolsSnap,
 																						  this.menuItemToolsBackground,
-																						  this.menuItem9,
-																						  this.menuItem5});
+																						  this.menuItemToolsSep2,
+																						  this.menuItemToolsZoom});
 			this.menuItemTools.Text = "Tools";
 			// 
 			// menuItemToolsOptimize
@@ -518,10 +518,10 @@ namespace VisualAGI {
 			this.menuItemToolsOptimize.Text = "Optimize all";
 			this.menuItemToolsOptimize.Click += new System.EventHandler(this.menuItemToolsOptimize_Click);
 			// 
-			// menuItem2
+			// menuItemToolsSep1
 			// 
-			this.menuItem2.Index = 1;
-			this.menuItem2.Text = "-";
+			this.menuItemToolsSep1.Index = 1;
+			this.menuItemToolsSep1.Text = "-";
 			// 
 			// menuItemToolsSnap
 			// 
@@ -537,20 +537,20 @@ namespace VisualAGI {
 			this.menuItemToolsBackground.Text = "Show background";
 			this.menuItemToolsBackground.Click += new System.EventHandler(this.menuItemViewBackground_Click);
 			// 
-			// menuItem9
+			// menuItemToolsSep2
 			// 
-			this.menuItem9.Index = 4;
-			this.menuItem9.Text = "-";
+			this.menuItemToolsSep2.Index = 4;
+			this.menuItemToolsSep2.Text = "-";
 			// 
-			// menuItem5
+			// menuItemToolsZoom
 			// 
-			this.menuItem5.Index = 5;
-			this.menuItem5.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+			this.menuItemToolsZoom.Index = 5;
+			this.menuItemToolsZoom.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					   this.menuItemToolsZoom1x,
 																					   this.menuItemToolsZoom2x,
 																					   this.menuItemToolsZoom3x,
 																					   this.menuItemToolsZoom4x});
-			this.menuItem5.Text = "Set zoom level";
+			this.menuItemToolsZoom.Text = "Set zoom level";
 			// 
 			// menuItemToolsZoom1x
 			// 
@@ -995,7 +995,7 @@ namespace VisualAGI {
 			// contextMenuPColorDrop
 			// 
 			this.contextMenuPColorDrop.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																								   this.menuItem1,
+																								   this.menuItemPriOff,
 																								   this.menuItemBarrierUncond,
 																								   this.menuItemBarrierCond,
 																								   this.menuItemBarrierAlarm,
@@ -1013,11 +1013,11 @@ namespace VisualAGI {
 																								   this.menuItemPri14,
 																								   this.menuItemPri15});
 			// 
-			// menuItem1
+			// menuItemPriOff
 			// 
-			this.menuItem1.Checked = true;
-			this.menuItem1.Index = 0;
-			this.menuItem1.Text = "Off";
+			this.menuItemPriOff.Checked = true;
+			this.menuItemPriOff.Index = 0;
+			this.menuItemPriOff.Text = "Off";
 			// 
 			// menuItemBarrierUncond
 			// 
