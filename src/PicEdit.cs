@@ -535,7 +535,7 @@ namespace VisualAGI {
 			this.menuItemToolsBackground.Enabled = false;
 			this.menuItemToolsBackground.Index = 3;
 			this.menuItemToolsBackground.Text = "Show background";
-			this.menuItemToolsBackground.Click += new System.EventHandler(this.menuItemViewBackground_Click);
+			this.menuItemToolsBackground.Click += new System.EventHandler(this.menuItemToolsBackground_Click);
 			// 
 			// menuItemToolsSep2
 			// 
@@ -2350,7 +2350,7 @@ namespace VisualAGI {
 			MessageBox.Show(string.Format("Optimization complete.\n\nTotal bytes before: {0}\nTotal bytes after:  {1}", oldSize, newSize));
 		}
 
-		private void menuItemViewBackground_Click(object sender, System.EventArgs e) {
+		private void menuItemToolsBackground_Click(object sender, System.EventArgs e) {
 			menuItemToolsBackground.Checked = !menuItemToolsBackground.Checked;
 			tabControlDraw.SelectedTab.Invalidate();
 		}
