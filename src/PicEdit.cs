@@ -1223,7 +1223,7 @@ namespace VisualAGI {
 
 				// Search backwards for the nearest color-setting command so the toolbar shows the
 				// color in force at this position. With none found, it shows "Off".
-				bool visualIsSet = false;
+				bool colorIsSet = false;
 				for ( int pos = trackBarCommand.Value-1 ; pos >= 0 ; pos-- ) {
 					Picture.Command command 
 						= (Picture.Command)agiPicture.CommandStack[pos];
@@ -1232,17 +1232,17 @@ namespace VisualAGI {
 						ChangeColor(
 							toolBarButtonVisualDraw, 
 							((Picture.Command.VisualColor)command).Color.ColorIndex+1);
-						visualIsSet = true;
+						colorIsSet = true;
 						break;
 					} else if ( command.GetType().Name == "DisableVisual" ) {
 						ChangeColor(toolBarButtonVisualDraw, 0);
-						visualIsSet = true;
+						colorIsSet = true;
 						break;
 					}
 				}
 				
-				if ( !visualIsSet ) ChangeColor(toolBarButtonVisualDraw, 0);
-				else visualIsSet = false;
+				if ( !colorIsSet ) ChangeColor(toolBarButtonVisualDraw, 0);
+				else colorIsSet = false;
 
 				for ( int pos = trackBarCommand.Value-1 ; pos >= 0 ; pos-- ) {
 					Picture.Command command 
@@ -1253,16 +1253,16 @@ namespace VisualAGI {
 							toolBarButtonPriorityDraw, 
 							((Picture.Command.PriorityColor)command).Color.ColorIndex
 							+ 1);
-						visualIsSet = true;
+						colorIsSet = true;
 						break;
 					} else if ( command.GetType().Name == "DisablePriority" ) {
 						ChangeColor(toolBarButtonPriorityDraw, 0);
-						visualIsSet = true;
+						colorIsSet = true;
 						break;
 					}
 				}
 				
-				if ( !visualIsSet ) ChangeColor(toolBarButtonPriorityDraw, 0);
+				if ( !colorIsSet ) ChangeColor(toolBarButtonPriorityDraw, 0);
 
 				// With includeCurrent false, everything before the current command is drawn in
 				// bulk, and the current one is drawn separately by UpdateCurrentCommand so it can
