@@ -1743,7 +1743,7 @@ namespace VisualAGI {
 		/// item from the visual drop down menu.
 		/// </summary>
 		private void MeasureVColorDrop(object sender, MeasureItemEventArgs e) {
-			MenuItem menuItem = (MenuItem)contextMenuVColorDrop.MenuItems[e.Index];
+			MenuItem menuItem = contextMenuVColorDrop.MenuItems[e.Index];
 			SizeF stringSize = e.Graphics.MeasureString(menuItem.Text, 
 				SystemInformation.MenuFont);
 			// At least 20 pixels tall, to fit the 16-pixel swatch and its 17-pixel border drawn at
@@ -1775,7 +1775,7 @@ namespace VisualAGI {
 		/// item from the priority drop down menu.
 		/// </summary>
 		private void MeasurePColorDrop(object sender, MeasureItemEventArgs e) {
-			MenuItem menuItem = (MenuItem)contextMenuPColorDrop.MenuItems[e.Index];
+			MenuItem menuItem = contextMenuPColorDrop.MenuItems[e.Index];
 			SizeF stringSize = e.Graphics.MeasureString(menuItem.Text, 
 				SystemInformation.MenuFont);
 			e.ItemHeight = (stringSize.Height < 20) ? 20 : (int)stringSize.Height + 4;
